@@ -1,0 +1,88 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using Un4seen.Bass;
+
+namespace BPMinus
+{
+    /// <summary>
+    /// Interaction logic for AddOnsView.xaml
+    /// </summary>
+    public partial class AddOnsView : ViewBase
+    {
+        /// <summary>
+        /// The two arrays are read as parallel: the same index selects a plug-in's path and its
+        /// handle.
+        /// </summary>
+        private string[] addOnPaths;
+        private int[] addOnHandles;
+
+        public AddOnsView()
+        {
+            InitializeComponent();
+
+            addOnPaths = ApplicationManager.PlaybackManager.GetAddOnNames();
+            addOnHandles = ApplicationManager.PlaybackManager.GetAddOnHandles();
+
+            // If any listed path is missing on disk, the dialog closes before filling the list or
+            // selecting an entry.
+            for (int i = 0; i < addOnPaths.Length; i++)
+            {
+                if (!File.Exists(addOnPaths[i]))
+                {
+                    Close();
+                    return;
+                }
+
+                FileVersionInfo fvInfo = FileVersionInfo.GetVersionInfo(addOnPaths[i]);
+                AddItem(fvInfo.FileDescription);
+            }
+
+            AddOnsLisbox.SelectedIndex = 0;
+        }
+
+        /// <summary>
+        /// Items with the same description appear once, so list positions can drift from the path
+        /// and handle arrays when two plug-ins share a description.
+        /// </summary>
+        private void AddItem(string description)
+        {
+            foreach (String item in AddOnsLisbox.Items)
+            {
+                if (description.CompareTo(item) == 0)
+                    return;
+            }
+
+            AddOnsLisbox.Items.Add(description);
+        }
+
+        private void AddOnsLisbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Guards against a list position with no matching path; SelectedIndex is -1 when
+            // nothing is selected.
+            if (AddOnsLisbox.SelectedIndex > addOnPaths.Length - 1)
+                return;
+
+            PathText.Text = addOnPaths[AddOnsLisbox.SelectedIndex];
+
+            FileVersionInfo fvInfo = FileVersionInfo.GetVersionInfo(addOnPaths[AddOnsLisbox.SelectedIndex]);
+            VersionText.Text = fvInfo.FileVersion;
+
+            Un4seen.Bass.BASS_PLUGININFO pluginInfo = Un4seen.Bass.Bass.BASS_PluginGetInfo(addOnHandles[AddOnsLisbox.SelectedIndex]);
+            string exts = string.Empty;
+            // Extension strings are appended back to back with no separator added here.
+            foreach (Un4seen.Bass.BASS_PLUGINFORM pluginForm in pluginInfo.formats)
+            {
+                exts += pluginForm.exts;
+            }
+            FormatsText.Text = exts;
+        }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

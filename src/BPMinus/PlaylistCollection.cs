@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+
+namespace BPMinus
+{
+	/// <summary>
+	/// An observable collection for playlists
+	/// </summary>
+	public class PlaylistCollection : SortableObservableCollection<Playlist>, ICloneable
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PlaylistCollection"/> class.
+		/// </summary>
+		public PlaylistCollection()
+			: base()
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PlaylistCollection"/> class that contains items copied from the specified list
+		/// </summary>
+		/// <param name="list">The list from which to copy items</param>
+		public PlaylistCollection(List<Playlist> list)
+			: base(list)
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PlaylistCollection"/> class that contains items copied from the specified collection
+		/// </summary>
+		/// <param name="collection">The collection from which to copy items</param>
+		public PlaylistCollection(IEnumerable<Playlist> collection)
+			: base(collection)
+		{
+		}
+
+		/// <summary>
+		/// Event raised when the collection contents mave have been modified
+		/// </summary>
+		public event EventHandler SaveRequested;
+
+		/// <summary>
+		/// Returns a copy of the object
+		/// </summary>
+		/// <returns>A copy of the object</returns>
+		public object Clone()
+		{
+			// Each playlist is cloned rather than shared, so edits to the copy never touch this
+			// collection's playlists.
+			PlaylistCollection newPlaylistCollection = new PlaylistCollection();
+			foreach (Playlist playlist in this.Items)
+			{
+				newPlaylistCollection.Add((Playlist)playlist.Clone());
+			}
+
+			return newPlaylistCollection;
+		}
+
+		/// <summary>
+		/// Raises the <see cref="SaveRequested"/> event
+		/// </summary>
+		private void RequestSave()
+		{
+			// With no subscriber the save request is dropped silently.
+			if (SaveRequested != null)
+			{
+				SaveRequested(this, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// Called when the collection contents has changed
+		/// </summary>
+		/// <param name="e">Event data describing the changes</param>
+		protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+		{
+			base.OnCollectionChanged(e);
+
+			// Handlers are detached from removed playlists first so a playlist dropped from the
+			// collection no longer triggers saves here.
+			if (e.OldItems != null)
+			{
+				foreach (Playlist playlist in e.OldItems)
+				{
+					playlist.CollectionChanged -= playlist_CollectionChanged;
+					playlist.Sorted -= playlist_Sorted;
+					playlist.PropertyChanged -= playlist_PropertyChanged;
+				}
+			}
+
+			// Added playlists are hooked so that edits, sorts and property changes inside them
+			// also request a save.
+			if (e.NewItems != null)
+			{
+				foreach (Playlist playlist in e.NewItems)
+				{
+					playlist.CollectionChanged += playlist_CollectionChanged;
+					playlist.Sorted += playlist_Sorted;
+					playlist.PropertyChanged += playlist_PropertyChanged;
+				}
+			}
+
+			// Every collection change, including a plain move or reset, requests a save.
+			RequestSave();
+		}
+
+		/// <summary>
+		/// Called after a playlist contained by the collection has been sorted
+		/// </summary>
+		/// <param name="sender">The event sender</param>
+		/// <param name="e">Event data</param>
+		private void playlist_Sorted(object sender, EventArgs e)
+		{
+			RequestSave();
+		}
+
+		/// <summary>
+		/// Called when a property of a playlist contained by the collection has changed
+		/// </summary>
+		/// <param name="sender">The event sender</param>
+		/// <param name="e">Event data describing the change</param>
+		private void playlist_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			RequestSave();
+		}
+
+		/// <summary>
+		/// Called when a playlist's contents have changed
+		/// </summary>
+		/// <param name="sender">The event sender</param>
+		/// <param name="e">The event data describing the change</param>
+		private void playlist_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			RequestSave();
+		}
+	}
+}

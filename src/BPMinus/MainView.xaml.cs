@@ -18,6 +18,7 @@ using System.Windows.Controls.Primitives;
 using System.Runtime.InteropServices;
 using iTunesLib;
 using System.Security.Permissions;
+using TextBox = System.Windows.Controls.TextBox;
 
 namespace BPMinus
 {

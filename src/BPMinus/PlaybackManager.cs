@@ -103,6 +103,8 @@ namespace BPMinus
             this.bassEngine.Writer.PropertyChanged += this.BassWriter_PropertyChanged;
             this.bassEngine.Writer.MissingEncoder += this.BassWriter_MissingEncoder;
             this.bassEngine.AddOns.PropertyChanged += this.AddOns_PropertyChanged;
+            // The saved time stretcher, its options and the mono mix apply from the start.
+            this.UpdateTimeStretcherAndOptions();
 
             // The bindings go on MainWindow.Instance, so the main window must exist before this
             // manager is constructed.

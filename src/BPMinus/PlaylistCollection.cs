@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Xml;
 
 namespace BPMinus
 {
@@ -57,6 +58,59 @@ namespace BPMinus
 			}
 
 			return newPlaylistCollection;
+		}
+
+		/// <summary>
+		/// Reads the playlists from a Playlists element, each Playlist element with its items.
+		/// </summary>
+		/// <param name="xmlReader">The XML reader, at the start of a Playlists document</param>
+		/// <returns>The playlists specified by the element</returns>
+		/// <exception cref="PlaylistReadException">The content is not a readable Playlists element</exception>
+		public static PlaylistCollection ReadXMLElement(XmlReader xmlReader)
+		{
+			try
+			{
+				xmlReader.MoveToContent();
+				if (xmlReader.Name != "Playlists")
+				{
+					throw new PlaylistReadException(string.Format("Expected a Playlists element but found \"{0}\".", xmlReader.Name));
+				}
+
+				PlaylistCollection playlists = new PlaylistCollection();
+				while (xmlReader.ReadToFollowing("Playlist"))
+				{
+					// A subtree reader confines Playlist.ReadXMLElement to one element, so this loop
+					// resumes after it.
+					playlists.Add(Playlist.ReadXMLElement(xmlReader.ReadSubtree()));
+				}
+
+				return playlists;
+			}
+			catch (XmlException ex)
+			{
+				throw new PlaylistReadException("The playlists are not well-formed XML or hold a value of the wrong type.", ex);
+			}
+			catch (FormatException ex)
+			{
+				// A time or date that XmlConvert cannot parse.
+				throw new PlaylistReadException("The playlists hold a time or date in the wrong format.", ex);
+			}
+		}
+
+		/// <summary>
+		/// Writes a Playlists element in the layout ReadXMLElement reads: one child per playlist.
+		/// </summary>
+		/// <param name="xmlWriter">The xml writer</param>
+		public void WriteXMLElement(XmlWriter xmlWriter)
+		{
+			xmlWriter.WriteStartElement("Playlists");
+
+			foreach (Playlist playlist in this.Items)
+			{
+				playlist.WriteXMLElement(xmlWriter);
+			}
+
+			xmlWriter.WriteEndElement();
 		}
 
 		/// <summary>

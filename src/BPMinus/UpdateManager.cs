@@ -290,7 +290,7 @@ namespace BPMinus
 
                 if (!valid)
                 {
-                    RaiseUpdateCheckFailed();
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke((Action)this.RaiseUpdateCheckFailed);
                     return;
                 }
 

@@ -1,0 +1,48 @@
+using System;
+using System.Windows;
+
+namespace BPMinus
+{
+    /// <summary>
+    /// Interaction logic for MissingEncoderView.xaml
+    /// </summary>
+    public partial class MissingEncoderView : ViewBase
+    {
+        /// <summary>
+        /// Names the encoder program that the format needs: lame.exe for MP3 and faac.exe for AAC.
+        /// The view closes itself once an encoder is added, which a drop on the main window does.
+        /// </summary>
+        public MissingEncoderView(SaveFormat format)
+        {
+            InitializeComponent();
+
+            string encoderName = format == SaveFormat.Aac ? "faac.exe" : "lame.exe";
+            ContentTextBlock.Text = string.Format("Saving in the {0} format needs the encoder {1}, which was not found. Drop {1} on the BPMinus window to install it.", format.ToString().ToUpper(), encoderName);
+
+            ApplicationManager.PlaybackManager.EncoderAdded += playbackManager_EncoderAdded;
+            CloseRequested += MissingEncoderView_CloseRequested;
+        }
+
+        /// <summary>
+        /// The encoder may be noticed off the UI thread, so the close is passed to the dispatcher.
+        /// </summary>
+        private void playbackManager_EncoderAdded(object sender, EventArgs e)
+        {
+            Dispatcher.BeginInvoke(new Action(Close));
+        }
+
+        /// <summary>
+        /// However the view closes, it stops listening for encoders.
+        /// </summary>
+        private void MissingEncoderView_CloseRequested(object sender, EventArgs e)
+        {
+            ApplicationManager.PlaybackManager.EncoderAdded -= playbackManager_EncoderAdded;
+            CloseRequested -= MissingEncoderView_CloseRequested;
+        }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

@@ -572,21 +572,12 @@ namespace BPMinus
         /// </summary>
         private int CreateProcessedStream(int channel)
         {
-            try
+            switch (this.timeStretcher)
             {
-                switch (this.timeStretcher)
-                {
-                    case TimeStretchEngine.RubberBand:
-                        return BassRubberBand.BASS_RubberBandCreate(channel, BASSFlag.BASS_STREAM_DECODE, (int)this.rubberBand.PhaseVocoderOptions);
-                    case TimeStretchEngine.DiracLE:
-                        return BassDirac.BASS_DiracCreate(channel, BASSFlag.BASS_STREAM_DECODE, (int)this.dirac.DiracQuality);
-                }
-            }
-            catch (DllNotFoundException ex)
-            {
-                // bass_rubberband.dll and bass_dirac.dll ship apart from Bass; without them SoundTouch
-                // stretches instead.
-                Trace.TraceError(string.Format("DllNotFoundException creating the time stretcher: {0}", ex.Message));
+                case TimeStretchEngine.RubberBand:
+                    return BassRubberBand.BASS_RubberBandCreate(channel, BASSFlag.BASS_STREAM_DECODE, (int)this.rubberBand.PhaseVocoderOptions);
+                case TimeStretchEngine.DiracLE:
+                    return BassDirac.BASS_DiracCreate(channel, BASSFlag.BASS_STREAM_DECODE, (int)this.dirac.DiracQuality);
             }
 
             return BassSoundTouch.BASS_SoundTouchCreate(channel, BASSFlag.BASS_STREAM_DECODE, this.soundTouch.SoundTouchOptions);

@@ -977,7 +977,7 @@ namespace BPMinus
                 }
                 else
                 {
-                    this.PlayingItem = this.PlayingPlaylist[itemIndex + 1];
+                    this.OpenItem(this.PlayingPlaylist[itemIndex + 1], this.PlayingPlaylist);
                 }
             }
             else

@@ -48,20 +48,9 @@ namespace BPMinus
         public void SaveUserSettings()
         {
             XmlWriterSettings writerSettings = new XmlWriterSettings { Indent = true };
-            try
+            using (XmlWriter xmlWriter = XmlWriter.Create(userSettingsPath, writerSettings))
             {
-                using (XmlWriter xmlWriter = XmlWriter.Create(userSettingsPath, writerSettings))
-                {
-                    userSettings.WriteXMLElement(xmlWriter);
-                }
-            }
-            catch (IOException ex)
-            {
-                Trace.TraceError(String.Format("IOException writing user settings: {0}", ex.Message));
-            }
-            catch (UnauthorizedAccessException ex)
-            {
-                Trace.TraceError(String.Format("UnauthorizedAccessException writing user settings: {0}", ex.Message));
+                userSettings.WriteXMLElement(xmlWriter);
             }
         }
 

@@ -64,7 +64,7 @@ namespace BPMinus
 			// The thumb buttons have no enabled-changed event, so each one is watched through its
 			// IsEnabled property. Each handler then swaps the icon between the normal and the
 			// greyed-out set.
-			var enabledChanged = DependencyPropertyDescriptor.FromProperty(ThumbButtonInfo.IsEnabledProperty, typeof(Window));
+			var enabledChanged = DependencyPropertyDescriptor.FromProperty(ThumbButtonInfo.IsEnabledProperty, typeof(ThumbButtonInfo));
 			enabledChanged.AddValueChanged(ThumbNextButton, ThumbNextButtonEnabledChangedHandler);
 			enabledChanged.AddValueChanged(ThumbPauseButton, ThumbPauseButtonEnabledChangedHandler);
 			enabledChanged.AddValueChanged(ThumbPlayButton, ThumbPlayButtonEnabledChangedHandler);

@@ -169,7 +169,8 @@ namespace BPMinus
                     return;
                 }
 
-                var buffer = new float[16384];
+                // The end is checked between reads, so small reads end a loop close to its stop.
+                var buffer = new float[2048];
                 int lastPercent = 0;
                 long regionLength = writerData.EndPosition - writerData.StartPosition;
                 while (!this.writeWorker.CancellationPending)

@@ -130,8 +130,8 @@ namespace BPMinus
 		protected override void OnPreviewKeyDown(KeyEventArgs e)
 		{
 			// A key the keyboard manager handles is marked handled, so the focused control never
-			// receives it.
-			if (ApplicationManager.KeyboardManager.KeyPressed(e.Key, e.KeyboardDevice.Modifiers))
+			// receives it. While a dialog is shown over the view, its keys are its own.
+			if (!mainView.FadeBoxProvider.IsVisible && ApplicationManager.KeyboardManager.KeyPressed(e.Key, e.KeyboardDevice.Modifiers))
 			{
 				e.Handled = true;
 			}

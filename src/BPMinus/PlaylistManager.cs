@@ -280,8 +280,12 @@ namespace BPMinus
             }
         }
 
+        /// <summary>
+        /// Any change to the playlists may change what can be played, so listeners are told too.
+        /// </summary>
         private void Playlists_SaveRequested(object sender, EventArgs e)
         {
+            NotifyPropertyChanged("Playlists");
             SavePlaylists();
         }
 
@@ -290,10 +294,21 @@ namespace BPMinus
             PlaylistSaveData saveData = (PlaylistSaveData)e.Argument;
 
             // Indented output keeps whitespace between elements, which the readers' Read loops
-            // need.
-            using (XmlWriter xmlWriter = XmlWriter.Create(saveData.SavePath, new XmlWriterSettings { Indent = true }))
+            // need. The playlists are written to a new file that then takes the old one's place,
+            // so a save cut off when the program ends leaves the last complete file.
+            string newFilePath = saveData.SavePath + ".new";
+            using (XmlWriter xmlWriter = XmlWriter.Create(newFilePath, new XmlWriterSettings { Indent = true }))
             {
                 saveData.Playlists.WriteXMLElement(xmlWriter);
+            }
+
+            if (File.Exists(saveData.SavePath))
+            {
+                File.Replace(newFilePath, saveData.SavePath, null);
+            }
+            else
+            {
+                File.Move(newFilePath, saveData.SavePath);
             }
         }
 

@@ -112,6 +112,9 @@ namespace BPMinus
                 Trace.TraceError("Bass could not open the default sound device.");
             }
 
+            // Loads BASS_FX, whose peak EQ effect the equaliser sets before any tempo channel is made.
+            BassFx.BASS_FX_GetVersion();
+
             this.endSyncProc = this.EndSync;
             this.repeatSyncProc = this.RepeatSync;
             this.positionTimer.Tick += (s, e) => this.NotifyPropertyChanged("ChannelPosition");

@@ -803,8 +803,8 @@ namespace BPMinus
         }
 
         /// <summary>
-        /// Any mouse press on the view asks the main grid for focus, which is meant to pull focus
-        /// out of the time editors.
+        /// Any mouse press on the view gives the main grid focus, which pulls focus out of the time
+        /// editors. The grid's transparent background lets a press on its empty parts reach here.
         /// </summary>
         protected override void OnMouseDown(MouseButtonEventArgs e)
         {

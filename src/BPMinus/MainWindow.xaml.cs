@@ -130,8 +130,9 @@ namespace BPMinus
 		protected override void OnPreviewKeyDown(KeyEventArgs e)
 		{
 			// A key the keyboard manager handles is marked handled, so the focused control never
-			// receives it. While a dialog is shown over the view, its keys are its own.
-			if (!mainView.FadeBoxProvider.IsVisible && ApplicationManager.KeyboardManager.KeyPressed(e.Key, e.KeyboardDevice.Modifiers))
+			// receives it. While a dialog is shown over the view, or a menu holds the focus, its keys
+			// are its own.
+			if (!mainView.FadeBoxProvider.IsVisible && !(Keyboard.FocusedElement is System.Windows.Controls.MenuItem) && ApplicationManager.KeyboardManager.KeyPressed(e.Key, e.KeyboardDevice.Modifiers))
 			{
 				e.Handled = true;
 			}

@@ -8,13 +8,16 @@ namespace BPMinus
     /// </summary>
     public partial class MissingEncoderView : ViewBase
     {
+        private readonly SaveFormat format;
+
         /// <summary>
         /// Names the encoder program that the format needs: lame.exe for MP3 and faac.exe for AAC.
-        /// The view closes itself once an encoder is added, which a drop on the main window does.
+        /// The view closes itself once that encoder is added, which a drop on the main window does.
         /// </summary>
         public MissingEncoderView(SaveFormat format)
         {
             InitializeComponent();
+            this.format = format;
 
             string encoderName = format == SaveFormat.Aac ? "faac.exe" : "lame.exe";
             ContentTextBlock.Text = string.Format("Saving in the {0} format needs the encoder {1}, which was not found. Drop {1} on the BPMinus window to install it.", format.ToString().ToUpper(), encoderName);
@@ -24,11 +27,15 @@ namespace BPMinus
         }
 
         /// <summary>
-        /// The encoder may be noticed off the UI thread, so the close is passed to the dispatcher.
+        /// Another format's encoder leaves the view open. The encoder may be noticed off the UI
+        /// thread, so the close is passed to the dispatcher.
         /// </summary>
         private void playbackManager_EncoderAdded(object sender, EventArgs e)
         {
-            Dispatcher.BeginInvoke(new Action(Close));
+            if (ApplicationManager.PlaybackManager.CanSaveFormat(format))
+            {
+                Dispatcher.BeginInvoke(new Action(Close));
+            }
         }
 
         /// <summary>

@@ -992,7 +992,7 @@ namespace BPMinus
             // Within the first 3 seconds of a track that is not first in the playlist, this goes
             // to the previous track. Otherwise it rewinds the current track to 0 by skipping back
             // its full length.
-            if (this.bassEngine.ChannelPosition <= 3 && itemIndex != 0 && this.PlayingPlaylist.Count > 1)
+            if (this.bassEngine.ChannelPosition <= 3 && itemIndex > 0 && this.PlayingPlaylist.Count > 1)
             {
                 this.PlayItem(this.PlayingPlaylist[itemIndex - 1], this.PlayingPlaylist);
             }

@@ -208,15 +208,15 @@ namespace BPMinus
         /// <param name="playlistItem">The item to update.</param>
         public static void UpdatePlaylistTagData(PlaylistItem playlistItem)
         {
-            // For a missing file this gives a fixed date in 1601, and the read below fails.
-            DateTime modificationDate = File.GetLastWriteTime(playlistItem.FileLocation);
-            if (modificationDate == playlistItem.FileModificationDate)
-            {
-                return;
-            }
-
             try
             {
+                // For a missing file this gives a fixed date in 1601, and the read below fails.
+                DateTime modificationDate = File.GetLastWriteTime(playlistItem.FileLocation);
+                if (modificationDate == playlistItem.FileModificationDate)
+                {
+                    return;
+                }
+
                 using (TagLib.File file = TagLib.File.Create(playlistItem.FileLocation))
                 {
                     playlistItem.Title = file.Tag.Title;
@@ -226,6 +226,10 @@ namespace BPMinus
                 }
 
                 playlistItem.FileModificationDate = modificationDate;
+            }
+            catch (ArgumentException aex)
+            {
+                Trace.TraceError(String.Format("ArgumentException while reading playlist item tags: {0}", aex.Message));
             }
             catch (IOException ioex)
             {

@@ -99,7 +99,6 @@ namespace Un4seen.Bass
                 }
 
                 channel.Playing = true;
-                channel.Paused = false;
                 if (restart)
                 {
                     channel.Position = 0;
@@ -120,7 +119,6 @@ namespace Un4seen.Bass
                 }
 
                 channel.Playing = false;
-                channel.Paused = true;
                 return true;
             }
         }
@@ -136,7 +134,6 @@ namespace Un4seen.Bass
                 }
 
                 channel.Playing = false;
-                channel.Paused = false;
                 return true;
             }
         }
@@ -261,7 +258,6 @@ namespace Un4seen.Bass
                     return false;
                 }
 
-                channel.Attributes[attrib] = value;
                 return true;
             }
         }

@@ -1,13 +1,21 @@
 // Stand-in for the Bass.Net library, which no package registry serves here. It makes no sound: it
 // plays and writes nothing and returns silence or zero for sound data, levels, FFT values and BPM.
-// This file holds the BASS_FX add-on: a tempo channel keeps its source's format, position and the
-// attributes set on it.
+// This file holds the BASS_FX add-on: a tempo channel keeps its source's format and position.
 namespace Un4seen.Bass.AddOn.Fx
 {
     using System;
 
     public static class BassFx
     {
+        /// <summary>
+        /// The add-on version this stand-in takes the place of, as major, minor, revision and build
+        /// bytes.
+        /// </summary>
+        public static int BASS_FX_GetVersion()
+        {
+            return 0x02040000;
+        }
+
         /// <summary>
         /// The tempo channel starts with its source's format, length and position. 0 for an unknown
         /// source.

@@ -51,7 +51,6 @@ namespace Un4seen.Bass.AddOn.Mix
                     return false;
                 }
 
-                source.Matrix = (float[,])matrix.Clone();
                 return true;
             }
         }

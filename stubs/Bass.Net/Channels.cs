@@ -32,8 +32,6 @@ namespace Un4seen.Bass
 
         public bool Playing;
 
-        public bool Paused;
-
         public bool IsMixer;
 
         /// <summary>
@@ -46,11 +44,7 @@ namespace Un4seen.Bass
         /// </summary>
         public int Mixer;
 
-        public float[,] Matrix;
-
         public readonly List<int> Sources = new List<int>();
-
-        public readonly Dictionary<BASSAttribute, float> Attributes = new Dictionary<BASSAttribute, float>();
 
         /// <summary>
         /// Each effect handle maps to its parameters, kept per band.

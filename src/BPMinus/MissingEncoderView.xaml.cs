@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows;
 
 namespace BPMinus
@@ -19,7 +20,7 @@ namespace BPMinus
             InitializeComponent();
             this.format = format;
 
-            string encoderName = format == SaveFormat.Aac ? "faac.exe" : "lame.exe";
+            string encoderName = Path.GetFileName(BassAddOns.GetEncoderPath(format));
             ContentTextBlock.Text = string.Format("Saving in the {0} format needs the encoder {1}, which was not found. Drop {1} on the BPMinus window to install it.", format.ToString().ToUpper(), encoderName);
 
             ApplicationManager.PlaybackManager.EncoderAdded += playbackManager_EncoderAdded;

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 namespace iTunesLib {
     
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("00D7FE99-7868-4CC7-AD9E-ACFD70D09566")]
     public interface IITFileOrCDTrack : IITTrack, IITObject {

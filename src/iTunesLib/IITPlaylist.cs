@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 namespace iTunesLib {
     
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("3D5E072F-2A77-4B17-9E73-E03B77CCCCA9")]
     public interface IITPlaylist : IITObject {

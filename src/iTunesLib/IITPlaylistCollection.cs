@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 namespace iTunesLib {
     
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("FF194254-909D-4437-9C50-3AAC2AE6305C")]
     public interface IITPlaylistCollection : IEnumerable {

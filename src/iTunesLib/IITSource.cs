@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 namespace iTunesLib {
     
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("AEC1C4D3-AEF1-4255-B892-3E3D13ADFDF9")]
     public interface IITSource : IITObject {

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 namespace iTunesLib {
     
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("4CB0915D-1E54-4727-BAF3-CE6CC9A225A1")]
     public interface IITTrack : IITObject {

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 namespace iTunesLib {
     
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("755D76F1-6B85-4CE4-8F5F-F88D9743DCD8")]
     [DefaultMember("Item")]

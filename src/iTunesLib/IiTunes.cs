@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 namespace iTunesLib {
     
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("9DD6680B-3EDC-40DB-A771-E6FE4832E34A")]
     public interface IiTunes {

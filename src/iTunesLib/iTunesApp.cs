@@ -8,6 +8,7 @@ namespace iTunesLib {
     /// from the iTunes class id casts to it.
     /// </summary>
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [Guid("9DD6680B-3EDC-40DB-A771-E6FE4832E34A")]
     public interface iTunesApp : IiTunes {

@@ -37,15 +37,16 @@ namespace BPMinus
                 }
 
                 FileVersionInfo fvInfo = FileVersionInfo.GetVersionInfo(addOnPaths[i]);
-                AddItem(fvInfo.FileDescription);
+                // The file name keeps each entry distinct, and names a plug-in with no description.
+                AddItem(String.Format("{0} ({1})", fvInfo.FileDescription, Path.GetFileName(addOnPaths[i])));
             }
 
             AddOnsLisbox.SelectedIndex = 0;
         }
 
         /// <summary>
-        /// Items with the same description appear once, so list positions can drift from the path
-        /// and handle arrays when two plug-ins share a description.
+        /// Items with the same description appear once. Each description holds its plug-in's file
+        /// name, so list positions stay in step with the path and handle arrays.
         /// </summary>
         private void AddItem(string description)
         {
@@ -60,9 +61,9 @@ namespace BPMinus
 
         private void AddOnsLisbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Guards against a list position with no matching path; SelectedIndex is -1 when
-            // nothing is selected.
-            if (AddOnsLisbox.SelectedIndex > addOnPaths.Length - 1)
+            // Guards against a list position with no matching path, and against -1 when nothing is
+            // selected.
+            if (AddOnsLisbox.SelectedIndex < 0 || AddOnsLisbox.SelectedIndex > addOnPaths.Length - 1)
                 return;
 
             PathText.Text = addOnPaths[AddOnsLisbox.SelectedIndex];
@@ -72,9 +73,11 @@ namespace BPMinus
 
             Un4seen.Bass.BASS_PLUGININFO pluginInfo = Un4seen.Bass.Bass.BASS_PluginGetInfo(addOnHandles[AddOnsLisbox.SelectedIndex]);
             string exts = string.Empty;
-            // Extension strings are appended back to back with no separator added here.
+            // Each format's extension string is separated from the previous one by a semicolon.
             foreach (Un4seen.Bass.BASS_PLUGINFORM pluginForm in pluginInfo.formats)
             {
+                if (exts.Length > 0)
+                    exts += ";";
                 exts += pluginForm.exts;
             }
             FormatsText.Text = exts;

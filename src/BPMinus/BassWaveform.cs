@@ -86,9 +86,13 @@ namespace BPMinus
 
         private void waveformGenerateWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled && !waveformGenerateWorker.IsBusy)
+            // A path requested while busy runs next, even when the run had already left its loop
+            // and so was not cancelled.
+            if (pendingWaveformPath != null && !waveformGenerateWorker.IsBusy)
             {
-                waveformGenerateWorker.RunWorkerAsync(new WaveformGenerationParams(waveformCompressedPointCount, pendingWaveformPath));
+                string path = pendingWaveformPath;
+                pendingWaveformPath = null;
+                waveformGenerateWorker.RunWorkerAsync(new WaveformGenerationParams(waveformCompressedPointCount, path));
             }
         }
 
@@ -152,9 +156,10 @@ namespace BPMinus
                 {
                     waveformValueRight = data[1];
                 }
-                // Closes a point at the first even index past its boundary (10 for 9), storing the
-                // peaks since the previous point.
-                if (index > byteBoundaries[waveformIndex])
+                // Closes a point at its last window, the last index before its boundary (8 for 9,
+                // and the final index for the last boundary), storing the peaks since the previous
+                // point.
+                if (index + 2 >= byteBoundaries[waveformIndex])
                 {
                     compressedWaveform[waveformIndex * 2] = waveformValueLeft;
                     compressedWaveform[waveformIndex * 2 + 1] = waveformValueRight;

@@ -14,12 +14,14 @@ namespace BPMinus
             {
                 
                 string version = null;
-                RegistryKey key = Registry.ClassesRoot.OpenSubKey(iTunesTypeLibraryKey);
                 // If the key is absent, OpenSubKey returns null and this throws, which the catch
-                // turns into false.
-                if (key.GetValueKind(null) == RegistryValueKind.String)
+                // turns into false. The opened key is closed once its value is read.
+                using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(iTunesTypeLibraryKey))
                 {
-                    version = (string)key.GetValue(null);
+                    if (key.GetValueKind(null) == RegistryValueKind.String)
+                    {
+                        version = (string)key.GetValue(null);
+                    }
                 }
 
                 // Only this exact default value counts as available; other type library names

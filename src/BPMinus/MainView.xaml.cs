@@ -577,13 +577,17 @@ namespace BPMinus
 
         private void AssignTagFieldsToUI(PlaylistItem playingItem)
         {
-            // This stays null on any of the caught read failures, which makes every field show
-            // "N/A" and clears the album art. Other exception types propagate to the caller.
+            // This stays null with no playing item and on any of the caught read failures, which
+            // makes every field show "N/A" and clears the album art. Other exception types
+            // propagate to the caller.
             Tag istFileTags = null;
             try
             {
-                TagLib.File file = TagLib.File.Create(playingItem.FileLocation);
-                istFileTags = file.Tag;
+                if (playingItem != null)
+                {
+                    TagLib.File file = TagLib.File.Create(playingItem.FileLocation);
+                    istFileTags = file.Tag;
+                }
             }
             catch (FileNotFoundException fnfex)
             {

@@ -221,8 +221,6 @@ namespace BPMinus
                     return;
                 }
 
-                this.UpdateTempo();
-
                 // HasPlayingItem still reflects the outgoing item here, because
                 // UpdateAvailabilities has not yet run for the new one. The old item is
                 // unsubscribed so its later settings changes no longer reach the engine.
@@ -233,6 +231,8 @@ namespace BPMinus
                 }
 
                 this.playingItem = value;
+                // The tempo shown is computed from the new item's tempo setting.
+                this.UpdateTempo();
 
                 // This must run before the check below, which relies on HasPlayingItem being
                 // refreshed for the new item.

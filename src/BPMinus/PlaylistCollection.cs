@@ -25,7 +25,7 @@ namespace BPMinus
 		/// </summary>
 		/// <param name="list">The list from which to copy items</param>
 		public PlaylistCollection(List<Playlist> list)
-			: base(list)
+			: this((IEnumerable<Playlist>)list)
 		{
 		}
 
@@ -36,6 +36,14 @@ namespace BPMinus
 		public PlaylistCollection(IEnumerable<Playlist> collection)
 			: base(collection)
 		{
+			// The copied playlists raise no collection change, so they are hooked here as
+			// OnCollectionChanged hooks added ones.
+			foreach (Playlist playlist in this.Items)
+			{
+				playlist.CollectionChanged += playlist_CollectionChanged;
+				playlist.Sorted += playlist_Sorted;
+				playlist.PropertyChanged += playlist_PropertyChanged;
+			}
 		}
 
 		/// <summary>
@@ -123,6 +131,21 @@ namespace BPMinus
 			{
 				SaveRequested(this, EventArgs.Empty);
 			}
+		}
+
+		/// <summary>
+		/// Clearing raises a reset that lists no removed playlists, so they are unhooked here first
+		/// </summary>
+		protected override void ClearItems()
+		{
+			foreach (Playlist playlist in this.Items)
+			{
+				playlist.CollectionChanged -= playlist_CollectionChanged;
+				playlist.Sorted -= playlist_Sorted;
+				playlist.PropertyChanged -= playlist_PropertyChanged;
+			}
+
+			base.ClearItems();
 		}
 
 		/// <summary>

@@ -202,7 +202,9 @@ namespace BPMinus
         {
             xmlReader.MoveToContent();
             PlaylistItem playlistItem = new PlaylistItem();
-            while (xmlReader.Read())
+            // ReadElementContentAs… already moves past its element, so the reader advances only on
+            // other nodes and an element written right after another is not skipped.
+            while (!xmlReader.EOF)
             {
                 switch (xmlReader.Name)
                 {
@@ -226,6 +228,10 @@ namespace BPMinus
                         break;
                     case "TrackSettings":
                         playlistItem.TrackSettings = TrackSettings.ReadXMLElement(xmlReader.ReadSubtree());
+                        xmlReader.Read();
+                        break;
+                    default:
+                        xmlReader.Read();
                         break;
                 }
             }

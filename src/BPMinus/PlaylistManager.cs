@@ -297,8 +297,7 @@ namespace BPMinus
         {
             PlaylistSaveData saveData = (PlaylistSaveData)e.Argument;
 
-            // Indented output keeps whitespace between elements, which the readers' Read loops
-            // need. The playlists are written to a new file that then takes the old one's place,
+            // The playlists are written to a new file that then takes the old one's place,
             // so a save cut off when the program ends leaves the last complete file.
             string newFilePath = saveData.SavePath + ".new";
             using (XmlWriter xmlWriter = XmlWriter.Create(newFilePath, new XmlWriterSettings { Indent = true }))

@@ -28,10 +28,10 @@ namespace BPMinus
 				ts = (TimeSpan)value;
 
 				// At an hour or more hours are shown: 1 h 2 min 3 s gives "01:02:03", while 62 s
-				// gives "01:02".
+				// gives "01:02". Whole days count as hours, so 25 h gives "25:00:00".
 				if (ts.TotalHours >= 1.0)
 				{
-					formattedTime = string.Format("{0:hh\\:mm\\:ss}", ts);
+					formattedTime = string.Format("{0:00}:{1:mm\\:ss}", (int)ts.TotalHours, ts);
 				}
 				else
 				{
@@ -54,8 +54,9 @@ namespace BPMinus
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			TimeSpan ts = TimeSpan.Zero;
-			// Text that fails to parse gives TimeSpan.Zero rather than an error.
-			TimeSpan.TryParse((string)value, out ts);
+			// Text is read in the layouts Convert writes, so "01:02" is 62 s. Text that fails to
+			// parse gives TimeSpan.Zero rather than an error.
+			TimeSpan.TryParseExact((string)value, new[] { "mm\\:ss", "hh\\:mm\\:ss" }, culture, out ts);
 			return ts;
 		}
 	}

@@ -42,8 +42,7 @@ namespace BPMinus
         }
 
         /// <summary>
-        /// Writes the settings indented: UserSettings.ReadXMLElement skips an element that follows
-        /// another with no whitespace between them.
+        /// Writes the settings indented, so the file is easy to read.
         /// </summary>
         public void SaveUserSettings()
         {

@@ -46,7 +46,9 @@ namespace BPMinus
 			Release release = new Release( xmlReader.GetAttribute( "Version" ),
 			                               XmlConvert.ToDateTime( xmlReader.GetAttribute( "ReleaseDate" ), XmlDateTimeSerializationMode.Local ),
 			                               XmlConvert.ToBoolean( xmlReader.GetAttribute( "IsTestVersion" ) ) );
-			while( xmlReader.Read() )
+			// ReadElementContentAsString already moves past its element, so the reader advances
+			// only on other nodes and an entry written right after another is not skipped.
+			while( !xmlReader.EOF )
 			{
 				// Other element names, text and end tags are skipped.
 				switch( xmlReader.Name )
@@ -62,6 +64,9 @@ namespace BPMinus
 				case "Fix" :
 					string fix = xmlReader.ReadElementContentAsString();
 					release.Fixes.Add( fix );
+					break;
+				default :
+					xmlReader.Read();
 					break;
 				}
 			}

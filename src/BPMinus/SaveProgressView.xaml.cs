@@ -17,6 +17,8 @@ namespace BPMinus
 
             playbackManager = ApplicationManager.PlaybackManager;
             playbackManager.PropertyChanged += playbackManager_PropertyChanged;
+            // The manager outlives the dialog, so a closed dialog stops following later saves.
+            CloseRequested += delegate { playbackManager.PropertyChanged -= playbackManager_PropertyChanged; };
         }
 
         /// <summary>

@@ -219,7 +219,9 @@ namespace BPMinus
             xmlReader.MoveToContent();
             TrackSettings trackSettings = new TrackSettings();
             List<float> equalizerValues = new List<float>();
-            while (xmlReader.Read())
+            // ReadElementContentAs… already moves past its element, so the reader advances only on
+            // other nodes and an element written right after another is not skipped.
+            while (!xmlReader.EOF)
             {
                 switch (xmlReader.Name)
                 {
@@ -240,6 +242,9 @@ namespace BPMinus
                         break;
                     case "LoopStop":
                         trackSettings.LoopStop = XmlConvert.ToTimeSpan(xmlReader.ReadElementContentAsString());
+                        break;
+                    default:
+                        xmlReader.Read();
                         break;
                 }
             }

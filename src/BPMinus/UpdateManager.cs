@@ -14,17 +14,17 @@ namespace BPMinus
         /// <summary>
         /// The URL to the changelog file.
         /// </summary>
-        private static readonly string changelogUrl = "http://updates.example/Changelog.xml";
+        private static readonly string changelogUrl = "https://updates.example/Changelog.xml";
 
         /// <summary>
         /// The URL to the self-extracting installer for the current version.
         /// </summary>
-        private static readonly string currentVersionUrl = "http://updates.example/GetCurrentVersion.php";
+        private static readonly string currentVersionUrl = "https://updates.example/GetCurrentVersion.php";
 
         /// <summary>
         /// The URL  to the self-extracting installer for the current test version.
         /// </summary>
-        private static readonly string currentTestVersionUrl = "http://updates.example/GetTestVersion.php";
+        private static readonly string currentTestVersionUrl = "https://updates.example/GetTestVersion.php";
 
         /// <summary>
         /// The local filename to which the update will be downloaded prior to being run.
@@ -336,7 +336,13 @@ namespace BPMinus
         /// <param name="e">no args.</param>
         private void updateCheckWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (this.changelog != null)
+            // Any other exception the worker threw, such as a changelog element it could not read,
+            // also fails the check.
+            if (e.Error != null)
+            {
+                this.RaiseUpdateCheckFailed();
+            }
+            else if (this.changelog != null)
             {
                 Version stableVersion = Version.Parse(this.changelog.CurrentVersion);
                 Version betaVersion = Version.Parse(this.changelog.CurrentTestVersion);
@@ -480,11 +486,12 @@ namespace BPMinus
         /// Update  file has been downloaded.
         /// </summary>
         /// <param name="sender">unused.</param>
-        /// <param name="e">unused.</param>
+        /// <param name="e">whether the download was cancelled or failed.</param>
         private void updateDownloadWebclient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             this.IsDownloading = false;
-            this.IsReadyToInstall = true;
+            // A cancelled or failed download leaves a partial or missing installer, which is not run.
+            this.IsReadyToInstall = !e.Cancelled && e.Error == null;
         }
 
         /// <summary>

@@ -72,6 +72,8 @@ namespace BPMinus
 				return;
 			updateManager = ApplicationManager.UpdateManager;
 			updateManager.PropertyChanged += updateManager_PropertyChanged;
+			// The manager outlives the view, so a closed view stops following it.
+			CloseRequested += delegate { updateManager.PropertyChanged -= updateManager_PropertyChanged; };
 			UIHelper.Bind( updateManager, "DownloadPercent", DownloadProgressBar, RangeBase.ValueProperty, System.Windows.Data.BindingMode.OneWay );
 			// The backslash keeps % literal in the numeric format, so 42 shows as "42%" instead of
 			// being multiplied by 100.
@@ -120,8 +122,11 @@ namespace BPMinus
 
         private void PopulateChangelogListBox()
         {
-            // Cleared first so a new changelog replaces the list instead of appending to it.
+            // Cleared first so a new changelog replaces the list instead of appending to it, and no
+            // changelog leaves it empty.
             ChangelogListBox.Items.Clear();
+            if (Changelog == null)
+                return;
             foreach (Release release in Changelog.Releases)
             {
                 // Only releases newer than the running version are listed; Version.Parse throws on

@@ -138,7 +138,7 @@ namespace BPMinus
 
                 keyMappings = value;
 
-                NotifyPropertyChanged("keyMappings");
+                NotifyPropertyChanged("KeyMappings");
             }
         }
 
@@ -374,7 +374,7 @@ namespace BPMinus
 
                 timeStretcher = value;
 
-                NotifyPropertyChanged("TimeStretchEngine");
+                NotifyPropertyChanged("TimeStretcher");
             }
         }
 
@@ -600,7 +600,9 @@ namespace BPMinus
                                             DiracOptions = this.diracOptions, 
                                             RubberBandOptions = this.rubberBandOptions, 
                                             SoundTouchOptions = this.soundTouchOptions,
-                                            KeyMappingPreset = this.keyMappingPreset
+                                            KeyMappingPreset = this.keyMappingPreset,
+                                            SaveFormat = this.saveFormat,
+                                            Volume = this.volume
                                         };
 
             return settings;
@@ -618,12 +620,15 @@ namespace BPMinus
         {
             xmlReader.MoveToContent();
             UserSettings userSettings = new UserSettings();
-            while (xmlReader.Read())
+            // ReadElementContentAs… already moves past its element, so the reader advances only on
+            // other nodes and an element written right after another is not skipped.
+            while (!xmlReader.EOF)
             {
                 switch (xmlReader.Name)
                 {
                     case "KeyMappings":
                         userSettings.KeyMappings = KeyMappingCollection.ReadXMLElement(xmlReader.ReadSubtree());
+                        xmlReader.Read();
                         break;
                     case "StartupWindowMode":
                         {
@@ -687,6 +692,9 @@ namespace BPMinus
                         break;
                     case "Volume":
                         userSettings.Volume = xmlReader.ReadElementContentAsDouble();
+                        break;
+                    default:
+                        xmlReader.Read();
                         break;
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Schema;
 using Xunit;
@@ -46,13 +47,16 @@ namespace BPMinus.Tests
             return errors;
         }
 
-        [Fact]
-        public void AcceptedChangelogReadsIntoVersionsAndReleases()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AcceptedChangelogReadsIntoVersionsAndReleases(bool withoutWhitespace)
         {
-            Assert.Empty(Validate(ChangelogXml));
+            string xml = withoutWhitespace ? Regex.Replace(ChangelogXml, @">\s+<", "><") : ChangelogXml;
+            Assert.Empty(Validate(xml));
 
             Changelog changelog;
-            using (XmlReader reader = XmlReader.Create(new StringReader(ChangelogXml)))
+            using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
             {
                 Assert.True(reader.ReadToFollowing("Changelog"));
                 changelog = Changelog.ReadXMLElement(reader.ReadSubtree());

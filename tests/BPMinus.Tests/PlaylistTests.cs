@@ -10,10 +10,10 @@ namespace BPMinus.Tests
 {
     public class PlaylistTests
     {
-        private static string Write(PlaylistCollection playlists)
+        private static string Write(PlaylistCollection playlists, bool indent)
         {
             StringWriter text = new StringWriter();
-            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = true }))
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = indent }))
             {
                 playlists.WriteXMLElement(writer);
             }
@@ -29,8 +29,10 @@ namespace BPMinus.Tests
             }
         }
 
-        [Fact]
-        public void WrittenPlaylistsReadBackWithItemsAndTrackSettings()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void WrittenPlaylistsReadBackWithItemsAndTrackSettings(bool indent)
         {
             PlaylistItem item = new PlaylistItem
             {
@@ -58,7 +60,7 @@ namespace BPMinus.Tests
             playlists[0].Add(item);
             playlists[0].Add(new PlaylistItem { Title = "Other", FileLocation = @"C:\Music\other.ogg" });
 
-            PlaylistCollection read = Read(Write(playlists));
+            PlaylistCollection read = Read(Write(playlists, indent));
 
             Assert.Equal(new[] { "Practice", "Empty" }, read.Select(p => p.Name));
             Assert.Empty(read[1]);
@@ -115,6 +117,21 @@ namespace BPMinus.Tests
                 playlist.Name = "C";
                 playlist.Sort(i => i.Title, ListSortDirection.Ascending);
             }));
+        }
+
+        [Fact]
+        public void CollectionBuiltFromPlaylistsAsksForSaveOnTheirEdits()
+        {
+            Playlist playlist = new Playlist { Name = "A" };
+            PlaylistCollection playlists = new PlaylistCollection(new List<Playlist> { playlist });
+            int saves = 0;
+            playlists.SaveRequested += (s, e) => saves++;
+
+            playlist.Add(new PlaylistItem());
+            Assert.NotEqual(0, saves);
+            saves = 0;
+            playlist.Name = "B";
+            Assert.NotEqual(0, saves);
         }
 
         [Fact]

@@ -40,9 +40,7 @@ namespace BPMinus
 			// OnCollectionChanged hooks added ones.
 			foreach (Playlist playlist in this.Items)
 			{
-				playlist.CollectionChanged += playlist_CollectionChanged;
-				playlist.Sorted += playlist_Sorted;
-				playlist.PropertyChanged += playlist_PropertyChanged;
+				Hook(playlist);
 			}
 		}
 
@@ -140,9 +138,7 @@ namespace BPMinus
 		{
 			foreach (Playlist playlist in this.Items)
 			{
-				playlist.CollectionChanged -= playlist_CollectionChanged;
-				playlist.Sorted -= playlist_Sorted;
-				playlist.PropertyChanged -= playlist_PropertyChanged;
+				Unhook(playlist);
 			}
 
 			base.ClearItems();
@@ -162,9 +158,7 @@ namespace BPMinus
 			{
 				foreach (Playlist playlist in e.OldItems)
 				{
-					playlist.CollectionChanged -= playlist_CollectionChanged;
-					playlist.Sorted -= playlist_Sorted;
-					playlist.PropertyChanged -= playlist_PropertyChanged;
+					Unhook(playlist);
 				}
 			}
 
@@ -174,14 +168,34 @@ namespace BPMinus
 			{
 				foreach (Playlist playlist in e.NewItems)
 				{
-					playlist.CollectionChanged += playlist_CollectionChanged;
-					playlist.Sorted += playlist_Sorted;
-					playlist.PropertyChanged += playlist_PropertyChanged;
+					Hook(playlist);
 				}
 			}
 
 			// Every collection change, including a plain move or reset, requests a save.
 			RequestSave();
+		}
+
+		/// <summary>
+		/// Hooks a contained playlist so that edits, sorts and property changes inside it request a save
+		/// </summary>
+		/// <param name="playlist">The playlist</param>
+		private void Hook(Playlist playlist)
+		{
+			playlist.CollectionChanged += playlist_CollectionChanged;
+			playlist.Sorted += playlist_Sorted;
+			playlist.PropertyChanged += playlist_PropertyChanged;
+		}
+
+		/// <summary>
+		/// Unhooks a playlist that has left the collection, so it no longer requests saves
+		/// </summary>
+		/// <param name="playlist">The playlist</param>
+		private void Unhook(Playlist playlist)
+		{
+			playlist.CollectionChanged -= playlist_CollectionChanged;
+			playlist.Sorted -= playlist_Sorted;
+			playlist.PropertyChanged -= playlist_PropertyChanged;
 		}
 
 		/// <summary>

@@ -37,9 +37,13 @@ namespace Un4seen.Bass.AddOn.RubberBand
 
         public static RubberBandOptions DefaultOptions
         {
-            // Cast straight from an integer, not built from named members; it also seeds
-            // PhaseVocoderOptions.
-            get { return (RubberBandOptions)26279953; }
+            // Also the initial value of every instance's PhaseVocoderOptions.
+            get
+            {
+                return RubberBandOptions.OptionProcessRealTime | RubberBandOptions.OptionStretchPrecise
+                       | RubberBandOptions.OptionThreadingNever | RubberBandOptions.OptionWindowShort
+                       | RubberBandOptions.OptionSmoothingOn | RubberBandOptions.OptionFormantPreserved;
+            }
         }
 
         private RubberBandOptions phaseVocoderOptions = DefaultOptions;

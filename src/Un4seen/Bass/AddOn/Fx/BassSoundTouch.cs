@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Threading;
 using Un4seen.Bass;
 
 namespace Un4seen.Bass.AddOn.Fx
@@ -51,54 +50,17 @@ namespace Un4seen.Bass.AddOn.Fx
 
         #region "INotifyPropertyChanged Implementation"
 
-        private PropertyChangedEventHandler PropertyChangedHandlers;
+        // INotifyPropertyChanged Events
+        public event PropertyChangedEventHandler PropertyChanged;
 
         // Raise the event
         private void NotifyPropertyChanged(string info)
         {
             // Null when nothing has subscribed.
-            if (PropertyChangedHandlers != null)
+            if (PropertyChanged != null)
             {
-                PropertyChangedHandlers(this, new PropertyChangedEventArgs(info));
+                PropertyChanged(this, new PropertyChangedEventArgs(info));
             }
-        }
-
-        // INotifyPropertyChanged Events
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                PropertyChangedEventHandler handler = PropertyChangedHandlers;
-                PropertyChangedEventHandler previous;
-
-                do
-                {
-                    previous = handler;
-                    PropertyChangedEventHandler newhandler = (PropertyChangedEventHandler)System.Delegate.Combine(previous, value);
-                    // CompareExchange swaps only if no other thread changed the handler list since
-                    // it was read; otherwise the loop retries with the newer list, so concurrent
-                    // subscriptions are never lost.
-                    handler = Interlocked.CompareExchange(ref PropertyChangedHandlers, newhandler, previous);
-                }
-                while (handler != previous);
-            }
-
-            remove
-            {
-                PropertyChangedEventHandler handler = PropertyChangedHandlers;
-                PropertyChangedEventHandler previous;
-
-                do
-                {
-                    previous = handler;
-                    // Removing a handler that is not subscribed leaves the list unchanged, so the
-                    // loop ends after one pass.
-                    PropertyChangedEventHandler newhandler = (PropertyChangedEventHandler)System.Delegate.Remove(previous, value);
-                    handler = Interlocked.CompareExchange(ref PropertyChangedHandlers, newhandler, previous);
-                }
-                while (handler != previous);
-            }
-
         }
 
         #endregion

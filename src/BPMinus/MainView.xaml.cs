@@ -45,18 +45,18 @@ namespace BPMinus
         public static readonly DependencyProperty ScaleValueProperty = DependencyProperty.Register("ScaleValue", typeof(double), typeof(MainView), new UIPropertyMetadata(1.0, new PropertyChangedCallback(OnScaleValueChanged), new CoerceValueCallback(OnCoerceScaleValue)));
         private static object OnCoerceScaleValue(DependencyObject o, object value)
         {
-            MainView mainWindow = o as MainView;
-            if (mainWindow != null)
-                return mainWindow.OnCoerceScaleValue((double)value);
+            MainView mainView = o as MainView;
+            if (mainView != null)
+                return mainView.OnCoerceScaleValue((double)value);
             else
                 return value;
         }
 
         private static void OnScaleValueChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            MainView mainWindow = o as MainView;
-            if (mainWindow != null)
-                mainWindow.OnScaleValueChanged((double)e.OldValue, (double)e.NewValue);
+            MainView mainView = o as MainView;
+            if (mainView != null)
+                mainView.OnScaleValueChanged((double)e.OldValue, (double)e.NewValue);
         }
 
         /// <summary>
@@ -67,10 +67,9 @@ namespace BPMinus
         protected virtual double OnCoerceScaleValue(double value)
         {
             if (double.IsNaN(value))
-                return 1.0f;
+                return 1.0;
 
-            value = Math.Max(0.1, value);
-            return value;
+            return Math.Max(0.1, value);
         }
 
         protected virtual void OnScaleValueChanged(double oldValue, double newValue)
@@ -580,13 +579,13 @@ namespace BPMinus
             // This stays null with no playing item and on any of the caught read failures, which
             // makes every field show "N/A" and clears the album art. Other exception types
             // propagate to the caller.
-            Tag istFileTags = null;
+            Tag fileTags = null;
             try
             {
                 if (playingItem != null)
                 {
                     TagLib.File file = TagLib.File.Create(playingItem.FileLocation);
-                    istFileTags = file.Tag;
+                    fileTags = file.Tag;
                 }
             }
             catch (FileNotFoundException fnfex)
@@ -610,24 +609,24 @@ namespace BPMinus
                 Trace.TraceError(String.Format("CorruptFileException while assigning tags: {0}", cfex.Message));
             }
 
-            if (istFileTags != null)
+            if (fileTags != null)
             {
-                AlbumText.Text = istFileTags.Album;
+                AlbumText.Text = fileTags.Album;
                 // An absent performer or genre list shows as an empty string instead of throwing
                 // on index 0.
-                ArtistText.Text = istFileTags.Performers.Length > 0 ? istFileTags.FirstPerformer : String.Empty;
-                TitleText.Text = istFileTags.Title;
+                ArtistText.Text = fileTags.Performers.Length > 0 ? fileTags.FirstPerformer : String.Empty;
+                TitleText.Text = fileTags.Title;
                 // Invariant culture keeps numbers free of locale formatting. Missing year, track
                 // or disc values come back from TagLib as 0 and display as "0".
-                YearText.Text = istFileTags.Year.ToString(CultureInfo.InvariantCulture);
-                GenreText.Text = istFileTags.Genres.Length > 0 ? istFileTags.Genres[0] : String.Empty;
-                TrackText.Text = istFileTags.Track.ToString(CultureInfo.InvariantCulture);
-                DiscText.Text = istFileTags.Disc.ToString(CultureInfo.InvariantCulture);
+                YearText.Text = fileTags.Year.ToString(CultureInfo.InvariantCulture);
+                GenreText.Text = fileTags.Genres.Length > 0 ? fileTags.Genres[0] : String.Empty;
+                TrackText.Text = fileTags.Track.ToString(CultureInfo.InvariantCulture);
+                DiscText.Text = fileTags.Disc.ToString(CultureInfo.InvariantCulture);
 
-                if (istFileTags.Pictures.Length > 0)
+                if (fileTags.Pictures.Length > 0)
                 {
                     // Only the first embedded picture is used.
-                    using (MemoryStream artStream = new MemoryStream(istFileTags.Pictures[0].Data.Data))
+                    using (MemoryStream artStream = new MemoryStream(fileTags.Pictures[0].Data.Data))
                     {
                         try
                         {
@@ -796,8 +795,8 @@ namespace BPMinus
         /// </summary>
         private void CalculateScale()
         {
-            double xScale = ActualWidth / 900.0f;
-            double yScale = ActualHeight / 700.0f;
+            double xScale = ActualWidth / 900.0;
+            double yScale = ActualHeight / 700.0;
 
 
             double newValue = Math.Min(xScale, yScale);

@@ -22,11 +22,9 @@ namespace BPMinus{
                 IWebProxy proxy = WebRequest.GetSystemWebProxy();
                 proxy.Credentials = CredentialCache.DefaultCredentials;
 
-                string postData = string.Empty;
-
                 // The message is escaped so line breaks and ampersands survive form encoding; the
                 // leading ampersand yields an empty first field.
-                postData = string.Format(@"&ErrorMessage={0}", Uri.EscapeDataString(errorMessage));
+                string postData = string.Format(@"&ErrorMessage={0}", Uri.EscapeDataString(errorMessage));
 
                 WebRequest req = WebRequest.Create(webReportUrl);
                 req.Proxy = proxy;
@@ -42,19 +40,19 @@ namespace BPMinus{
                 reqStream.Close();
 
                 WebResponse response = req.GetResponse();
-                reqStream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(reqStream);
-                string r = reader.ReadToEnd();
+                Stream responseStream = response.GetResponseStream();
+                StreamReader reader = new StreamReader(responseStream);
+                string reply = reader.ReadToEnd();
 
                 // Only the exact body "Success" counts; any other reply, even with a 200 status,
                 // returns false.
-                if (r == "Success")
+                if (reply == "Success")
                 {
                     success = true;
                 }
                 reader.Close();
 
-                reqStream.Close();
+                responseStream.Close();
                 response.Close();
 
             }

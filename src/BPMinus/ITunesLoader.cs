@@ -41,13 +41,11 @@ namespace BPMinus
 
         public static IITPlaylistCollection GetPlaylists()
         {
-            iTunesApp iTunes;
-
             // Creating the COM object by class id starts or attaches to the player, so
             // GetIsITunesAvailable should be checked first.
             Guid clsid = new Guid("DC0C2640-1415-4644-875C-6F4D769839BA");
-            Type tyiTunes = Type.GetTypeFromCLSID(clsid);
-            iTunes = (iTunesApp)Activator.CreateInstance(tyiTunes);
+            Type iTunesType = Type.GetTypeFromCLSID(clsid);
+            iTunesApp iTunes = (iTunesApp)Activator.CreateInstance(iTunesType);
 
             IITSource library = iTunes.LibrarySource;
             return library.Playlists;

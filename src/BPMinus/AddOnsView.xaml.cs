@@ -41,7 +41,7 @@ namespace BPMinus
                 AddItem(String.Format("{0} ({1})", fvInfo.FileDescription, Path.GetFileName(addOnPaths[i])));
             }
 
-            AddOnsLisbox.SelectedIndex = 0;
+            AddOnsListBox.SelectedIndex = 0;
         }
 
         /// <summary>
@@ -50,28 +50,28 @@ namespace BPMinus
         /// </summary>
         private void AddItem(string description)
         {
-            foreach (String item in AddOnsLisbox.Items)
+            foreach (String item in AddOnsListBox.Items)
             {
                 if (description.CompareTo(item) == 0)
                     return;
             }
 
-            AddOnsLisbox.Items.Add(description);
+            AddOnsListBox.Items.Add(description);
         }
 
-        private void AddOnsLisbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void AddOnsListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Guards against a list position with no matching path, and against -1 when nothing is
             // selected.
-            if (AddOnsLisbox.SelectedIndex < 0 || AddOnsLisbox.SelectedIndex > addOnPaths.Length - 1)
+            if (AddOnsListBox.SelectedIndex < 0 || AddOnsListBox.SelectedIndex > addOnPaths.Length - 1)
                 return;
 
-            PathText.Text = addOnPaths[AddOnsLisbox.SelectedIndex];
+            PathText.Text = addOnPaths[AddOnsListBox.SelectedIndex];
 
-            FileVersionInfo fvInfo = FileVersionInfo.GetVersionInfo(addOnPaths[AddOnsLisbox.SelectedIndex]);
+            FileVersionInfo fvInfo = FileVersionInfo.GetVersionInfo(addOnPaths[AddOnsListBox.SelectedIndex]);
             VersionText.Text = fvInfo.FileVersion;
 
-            Un4seen.Bass.BASS_PLUGININFO pluginInfo = Un4seen.Bass.Bass.BASS_PluginGetInfo(addOnHandles[AddOnsLisbox.SelectedIndex]);
+            Un4seen.Bass.BASS_PLUGININFO pluginInfo = Un4seen.Bass.Bass.BASS_PluginGetInfo(addOnHandles[AddOnsListBox.SelectedIndex]);
             string exts = string.Empty;
             // Each format's extension string is separated from the previous one by a semicolon.
             foreach (Un4seen.Bass.BASS_PLUGINFORM pluginForm in pluginInfo.formats)

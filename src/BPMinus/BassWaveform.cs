@@ -122,7 +122,7 @@ namespace BPMinus
             var frameCount = (int)((double)lengthInBytes / frameLength); //20ms per window
 
             int totalWindows = frameCount * 2;
-            var waveformData = new float[totalWindows];
+            var levelData = new float[totalWindows];
             float[] data = new float[2];
             // Tracks under 40 s (2000 × 20 ms) get one point per frame.
             int pointCount = Math.Min(waveformParams.PointCount, frameCount);
@@ -131,12 +131,12 @@ namespace BPMinus
 
             int compressedWaveformSize = pointCount * 2;
             float[] compressedWaveform = new float[compressedWaveformSize];
-            List<int> byteBoundaries = new List<int>();
-            // Where each point ends in waveformData, e.g. 9000 frames and 2000 points give 9, 18,
+            List<int> pointBoundaries = new List<int>();
+            // Where each point ends in levelData, e.g. 9000 frames and 2000 points give 9, 18,
             // 27 and so on.
             for (int i = 1; i <= pointCount; i++)
             {
-                byteBoundaries.Add((int)Math.Round(totalWindows * ((double)i / pointCount), 0));
+                pointBoundaries.Add((int)Math.Round(totalWindows * ((double)i / pointCount), 0));
             }
 
             float waveformValueLeft = float.MinValue;
@@ -146,8 +146,8 @@ namespace BPMinus
             {
                 Bass.BASS_ChannelGetLevel(stream, data); //get next 20ms level processed
 
-                waveformData[index] = data[0];
-                waveformData[index + 1] = data[1];
+                levelData[index] = data[0];
+                levelData[index + 1] = data[1];
                 if (data[0] > waveformValueLeft)
                 {
                     waveformValueLeft = data[0];
@@ -159,7 +159,7 @@ namespace BPMinus
                 // Closes a point at its last window, the last index before its boundary (8 for 9,
                 // and the final index for the last boundary), storing the peaks since the previous
                 // point.
-                if (index + 2 >= byteBoundaries[waveformIndex])
+                if (index + 2 >= pointBoundaries[waveformIndex])
                 {
                     compressedWaveform[waveformIndex * 2] = waveformValueLeft;
                     compressedWaveform[waveformIndex * 2 + 1] = waveformValueRight;
@@ -196,7 +196,7 @@ namespace BPMinus
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    fullLevelData = waveformData;
+                    fullLevelData = levelData;
                     WaveformData = finalClonedData;
                 }));
             }

@@ -7,7 +7,6 @@ namespace BPMinus
     using System.Diagnostics;
     using System.Windows;
     using System.Windows.Input;
-    using System.Windows.Threading;
 
     using WPFSoundVisualizationLib;
 
@@ -86,8 +85,6 @@ namespace BPMinus
         private bool suppressLoopUpdates;
 
         private bool settingLoop;
-
-        private Action commandUpdateAction;
 
         #endregion
 
@@ -715,21 +712,16 @@ namespace BPMinus
                 this.commandUpdateQueued = true;
                 if (Application.Current != null)
                 {
-                    Dispatcher dispatcher = Application.Current.Dispatcher;
-                    // The delegate is built once and reused for every later queued requery.
-                    if (commandUpdateAction == null)
-                    {
-                        commandUpdateAction = () =>
-                        {
-                            // WPF re-evaluates every command's CanExecute, so the bound buttons
-                            // and keys pick up the new Can* values.
-                            CommandManager.InvalidateRequerySuggested();
-                            commandUpdateQueued = false;
-                            Trace.TraceInformation("Command CanExecute being updated");
-                        };
-                    }
-
-                    dispatcher.BeginInvoke(commandUpdateAction);
+                    Application.Current.Dispatcher.BeginInvoke(
+                        new Action(
+                            () =>
+                                {
+                                    // WPF re-evaluates every command's CanExecute, so the bound
+                                    // buttons and keys pick up the new Can* values.
+                                    CommandManager.InvalidateRequerySuggested();
+                                    this.commandUpdateQueued = false;
+                                    Trace.TraceInformation("Command CanExecute being updated");
+                                }));
                 }
             }
         }

@@ -126,11 +126,11 @@ namespace BPMinus
 				return false;
 			}
 
-			string sks = GetShortcutString(key, modifiers);
+			string shortcutString = GetShortcutString(key, modifiers);
 			// A mapped command whose CanExecute is false also reports unhandled.
-			if (keyCommands.ContainsKey(sks) && keyCommands[sks].CanExecute(null))
+			if (keyCommands.ContainsKey(shortcutString) && keyCommands[shortcutString].CanExecute(null))
 			{
-				keyCommands[sks].Execute(null);
+				keyCommands[shortcutString].Execute(null);
 				return true;
 			}
 			else

@@ -38,7 +38,7 @@ namespace BPMinus
                 case "SavePercent":
                     {
                         // The bar runs from 0 to 100, so SavePercent is shown as is.
-                        this.SaveProgressBar.Value = (double)this.playbackManager.SavePercent;
+                        this.SaveProgressBar.Value = this.playbackManager.SavePercent;
                     }
                     break;
             }

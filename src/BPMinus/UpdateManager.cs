@@ -123,9 +123,9 @@ namespace BPMinus
 
             protected set
             {
-                double numOld = downloadPercent;
+                double oldDownloadPercent = downloadPercent;
                 downloadPercent = value;
-                if (numOld != downloadPercent)
+                if (oldDownloadPercent != downloadPercent)
                 {
                     NotifyPropertyChanged("DownloadPercent");
                 }
